@@ -137,7 +137,7 @@ namespace Support
                 // DTDs and external resolution are disabled for incoming XML; malformed messages
                 // are silently ignored.
                 var settings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };
-                using (var reader = XmlReader.Create(s, settings))
+                using (var reader = System.Xml.XmlReader.Create(s, settings))
                 {
                     xDoc = XDocument.Load(reader);
                 }

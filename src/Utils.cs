@@ -96,7 +96,16 @@ namespace Support
       {
         dInfo.Create();
       }
-      DirectorySecurity security = dInfo.GetAccessControl();
+      DirectorySecurity security;
+      try
+      {
+        security = dInfo.GetAccessControl();
+      }
+      catch (PlatformNotSupportedException)
+      {
+        // The platform keeps no access rules to read, so no rule can deny access.
+        return true;
+      }
       string domain = SystemInformation.UserDomainName;
       string user = SystemInformation.UserName;
       NTAccount ntAccount = new NTAccount(SystemInformation.UserDomainName, SystemInformation.UserName);
