@@ -158,7 +158,7 @@ namespace Support
 			}
 		}
 		
-		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="FK_EVENTS_2_REQUESTS", Storage="_Requests", ThisKey="RequestID", OtherKey="RequestID", IsForeignKey=true, DeleteRule="CASCADE")]
+		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="FK_EVENTS_2_REQUESTS", Storage="_Requests", ThisKey="RequestID", OtherKey="RequestID", IsForeignKey=true)]
 		public Support.Requests Requests
 		{
 			get
@@ -192,7 +192,10 @@ namespace Support
 			}
 		}
 		
-		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="FK_STATUS_2_EVENTS", Storage="_RequestStatus", ThisKey="EventID", OtherKey="EventID")]
+		/// <summary>
+		/// Rows below are deleted with this one (ON DELETE CASCADE).
+		/// </summary>
+		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="FK_STATUS_2_EVENTS", Storage="_RequestStatus", ThisKey="EventID", OtherKey="EventID", DeleteRule="CASCADE")]
 		public EntitySet<Support.RequestStatus> RequestStatus
 		{
 			get
@@ -205,7 +208,10 @@ namespace Support
 			}
 		}
 		
-		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="FK_DOCUMENT_2_EVENTS", Storage="_RequestDocument", ThisKey="EventID", OtherKey="EventID")]
+		/// <summary>
+		/// Rows below are deleted with this one (ON DELETE CASCADE).
+		/// </summary>
+		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="FK_DOCUMENT_2_EVENTS", Storage="_RequestDocument", ThisKey="EventID", OtherKey="EventID", DeleteRule="CASCADE")]
 		public EntitySet<Support.RequestDocument> RequestDocument
 		{
 			get
@@ -218,7 +224,10 @@ namespace Support
 			}
 		}
 		
-		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="FK_RECEIPT_2_EVENTS", Storage="_RequestReceipt", ThisKey="EventID", OtherKey="EventID")]
+		/// <summary>
+		/// Rows below are deleted with this one (ON DELETE CASCADE).
+		/// </summary>
+		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="FK_RECEIPT_2_EVENTS", Storage="_RequestReceipt", ThisKey="EventID", OtherKey="EventID", DeleteRule="CASCADE")]
 		public EntitySet<Support.RequestReceipt> RequestReceipt
 		{
 			get

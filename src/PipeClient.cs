@@ -11,7 +11,7 @@ namespace Support
 
         /// <summary>
         /// Connects briefly to the server pipe; true means a listener answered within 3 seconds.
-        /// The stream is not closed here.
+        /// The stream is closed at once, which the server reads as an empty message.
         /// </summary>
         public static bool TryConnect()
         {
@@ -19,6 +19,7 @@ namespace Support
             try
             { 
                 dummyPipe.Connect(3000);
+                dummyPipe.Dispose();
             }
             catch (TimeoutException)
             {

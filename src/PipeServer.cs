@@ -86,16 +86,15 @@ namespace Support
                 // _endListen and leave the loop.
                 PipeClient.TryConnect();
             }
-            if (_pipe.IsConnected)
-            {
-                _pipe.Disconnect();
-            }
-
+            // The listener leaves its loop after the wake-up connection and releases the pipe, so
+            // the next Init can create it again. The wait is bounded: a request being handled may
+            // be waiting for a lock that the caller of Destroy holds.
+            _listenerThread.Join(10000);
         }
 
         private void PipeConnection()
         {
-            _pipe = new NamedPipeServerStream(PipeServerStreamName, PipeDirection.In, 1, PipeTransmissionMode.Message, PipeOptions.Asynchronous);
+            _pipe = new NamedPipeServerStream(PipeServerStreamName, PipeDirection.In, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
             byte[] bs = new byte[512];
 
             while (true)
@@ -110,14 +109,15 @@ namespace Support
                 _pipe.WaitForConnection();
                 
                 string message = "";
-                do
+                int numBytes;
+                // One message per connection: the client closes its end after writing it, so Read
+                // returns 0 at the message's end.
+                while ((numBytes = _pipe.Read(bs, 0, 512)) > 0)
                 {
-                    int numBytes = _pipe.Read(bs, 0, 512);
                     // Chunks are decoded separately, which is sound only because the payload is
                     // Base64 ASCII that no multi-byte character can split.
                     message += Encoding.Default.GetString(bs, 0, numBytes);
-
-                } while (!_pipe.IsMessageComplete);
+                }
 
                 _pipe.Disconnect();
 
@@ -126,7 +126,7 @@ namespace Support
                 Byte[] mess = Convert.FromBase64String(message);
                 ParseMessage(new MemoryStream(mess));
             }
-
+            _pipe.Dispose();
         }
 
         private void ParseMessage(Stream s)

@@ -77,7 +77,7 @@ namespace Support
 			}
 		}
 		
-		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="FK_RECEIPT_2_EVENTS", Storage="_Events", ThisKey="EventID", OtherKey="EventID", IsForeignKey=true, DeleteRule="CASCADE")]
+		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="FK_RECEIPT_2_EVENTS", Storage="_Events", ThisKey="EventID", OtherKey="EventID", IsForeignKey=true)]
 		public Support.Events Events
 		{
 			get

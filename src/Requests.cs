@@ -395,7 +395,10 @@ namespace Support
 			}
 		}
 		
-		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="FK_EVENTS_2_REQUESTS", Storage="_Events", ThisKey="RequestID", OtherKey="RequestID")]
+		/// <summary>
+		/// Rows below are deleted with this one (ON DELETE CASCADE).
+		/// </summary>
+		[global::System.Data.Linq.Mapping.AssociationAttribute(Name="FK_EVENTS_2_REQUESTS", Storage="_Events", ThisKey="RequestID", OtherKey="RequestID", DeleteRule="CASCADE")]
 		public EntitySet<Support.Events> Events
 		{
 			get
