@@ -1,4 +1,6 @@
+using System.Linq;
 using System.Security.Cryptography.Pkcs;
+using System.Security.Cryptography.X509Certificates;
 using Support.ReestrService;
 
 namespace Support
@@ -16,11 +18,11 @@ namespace Support
 		public ReceiptRequestEvent(eventStruct eventInfo, loadEventDetailsOut detailsInfo)
 			: base(eventInfo, EventType.RECEIPT)
 		{
-			// Decrypt looks up the recipient key in the current user's and machine's certificate
-			// stores. It throws if none matches, and parseEvent does not catch that.
+			// The recipient key is looked up among the user's personal certificates with private
+			// keys. Decrypt throws if none matches, and parseEvent does not catch that.
 			var ems = new EnvelopedCms();
 			ems.Decode(detailsInfo.binary);
-			ems.Decrypt();
+			ems.Decrypt(new X509Certificate2Collection(new Store().ToArray()));
             // The decrypted bytes are stored unchanged. FileSystemRepository writes them directly
             // as a .zip file.
             FileContent = ems.ContentInfo.Content;

@@ -121,7 +121,7 @@ namespace Support
 			}
 			if (string.IsNullOrEmpty(control.UserCertificateThumbprint))
 			{
-				System.Windows.MessageBox.Show("Сертификат не выбран. Действие отменено.", "Внимание");
+				System.Windows.Forms.MessageBox.Show("Сертификат не выбран. Действие отменено.", "Внимание");
 				return;
 			}
 			var serviceClient = new ServiceWrapper(control.UserCertificate);

@@ -74,9 +74,10 @@ namespace Support
         {
             var x509Store = new X509Store(_name, _location);
             x509Store.Open(OpenFlags.ReadOnly);
-            // GetCertificates is a lazy iterator over a collection captured now, so filtering runs
-            // on each enumeration after the store is closed.
-            _certificates = GetCertificates(x509Store.Certificates, _justWithPrivateKey);
+            // GetCertificates is a lazy iterator over a copy of the collection taken now (Mono
+            // empties the store's own collection when the store closes), so filtering runs on each
+            // enumeration after the store is closed.
+            _certificates = GetCertificates(new X509Certificate2Collection(x509Store.Certificates), _justWithPrivateKey);
             x509Store.Close();
         }
     }

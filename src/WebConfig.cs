@@ -6,9 +6,9 @@ namespace Support
 {
     class WebConfig
     {
+        private const string ServiceAddressKey = "ServiceAddress";
         private static EndpointAddress _endpoint;
         private static BasicHttpBinding _binding;
-        private static IRequestChannel _channel;
 
         public static BasicHttpBinding Binding
         {
@@ -25,15 +25,13 @@ namespace Support
         ///////////////////////////////////
         static void Init()
         {
-            // The channel doubles as the initialized flag, so binding and endpoint are built once
-            // per process.
-            if (_channel != null) return;
+            // The endpoint doubles as the initialized flag, so binding and endpoint are built once
+            // per process. (A raw IRequestChannel factory, which needs no service contract on
+            // Windows, is refused under Mono, and nothing used its channel.)
+            if (_endpoint != null) return;
 
             InitBinding();
             InitEndPoint();
-
-            var channelFactory1 = new ChannelFactory<IRequestChannel>(_binding, _endpoint);
-            _channel = channelFactory1.CreateChannel(_endpoint);
         }
 
         private static void InitBinding()
@@ -54,7 +52,9 @@ namespace Support
 
         private static void InitEndPoint()
         {
-            _endpoint = new EndpointAddress("https://portal.rosreestr.ru:4433/cxf/External");
+            // The address may be changed in the settings registry key, e.g. to point at a local service.
+            var address = AppSettings.GetSettingsRegistry().GetValue(ServiceAddressKey, "https://portal.rosreestr.ru:4433/cxf/External");
+            _endpoint = new EndpointAddress(address.ToString());
         }
     }
 }
