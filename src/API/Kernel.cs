@@ -123,7 +123,7 @@ namespace Support.Api
             }
             catch (System.Exception e)
             {
-                System.Windows.MessageBox.Show(e.Message);
+                System.Windows.Forms.MessageBox.Show(e.Message);
             }
             if (tmpDir != null)
             {
