@@ -110,6 +110,23 @@ namespace Support.Tests
         }
 
         [Fact]
+        public void RequestIsNotHandedOnWhenTheMonitorIsNotRunningAndTheUserCancels()
+        {
+            using (var dir = new TempFolder())
+            using (var dialogs = new DialogAnswerer(new Dictionary<string, DialogResult>
+                   { { "Невозможно установить связь", DialogResult.Cancel }, { "Ошибка", DialogResult.No } }))
+            {
+                var archive = dir.Combine("req.zip");
+                File.WriteAllBytes(archive, RegistryService.Zip("request.xml", "<request/>"));
+
+                Assert.False(new ArchiveSender(dir.Path, archive).Send(new RequestParams { Region = "77", RequestType = "558101010000", Okato = "45286555000" }));
+
+                Assert.Equal(new[] { "Невозможно установить связь", "Ошибка" }, dialogs.Seen);
+                Assert.False(Directory.Exists(dir.Combine("Запрос_req")));
+            }
+        }
+
+        [Fact]
         public void SynchronisationStoresStatusesDocumentsAndReceiptsOnce()
         {
             using (var monitor = new AttachedKernel(withPipeServer: true))
