@@ -1,5 +1,6 @@
 // Stand-in for SQL Server Compact 3.5 (System.Data.SqlServerCe): the data reader that LINQ to SQL
-// reads query results from. SQLite hands back Int64, Double and text; values are converted to the
+// reads query results from. Columns and values have the declared column types, as in SQL Server
+// Compact; values of expressions keep SQLite's types (Int64, Double, text) and are converted to the
 // types the caller asks for.
 using System.Collections;
 using System.Data.Common;
@@ -32,13 +33,42 @@ namespace System.Data.SqlServerCe
         public override string GetName(int ordinal) { return _inner.GetName(ordinal); }
         public override int GetOrdinal(string name) { return _inner.GetOrdinal(name); }
         public override string GetDataTypeName(int ordinal) { return _inner.GetDataTypeName(ordinal); }
-        public override Type GetFieldType(int ordinal) { return _inner.GetFieldType(ordinal); }
+
+        /// <summary>
+        /// The declared type; the identity column, declared Int, is kept by SQLite as INTEGER.
+        /// </summary>
+        public override Type GetFieldType(int ordinal)
+        {
+            return string.Equals(_inner.GetDataTypeName(ordinal), "INTEGER", StringComparison.OrdinalIgnoreCase)
+                ? typeof(int) : _inner.GetFieldType(ordinal);
+        }
+
         public override bool IsDBNull(int ordinal) { return _inner.IsDBNull(ordinal); }
         public override IEnumerator GetEnumerator() { return new DbEnumerator(this); }
 
         public override object GetValue(int ordinal)
         {
-            return _inner.GetValue(ordinal);
+            object value = _inner.GetValue(ordinal);
+            Type type = GetFieldType(ordinal);
+            if (value is DBNull || type.IsInstanceOfType(value)) return value;
+            if (type == typeof(DateTime)) return DateTime.ParseExact(value.ToString(), SqlRewriter.DateTimeFormat, CultureInfo.InvariantCulture);
+            return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// What LINQ to SQL reads when it buffers an open reader into a DataTable: SQLite's schema with
+        /// the declared types, without key information, so that the table keeps every row read.
+        /// </summary>
+        public override DataTable GetSchemaTable()
+        {
+            DataTable schema = _inner.GetSchemaTable();
+            foreach (DataColumn column in schema.Columns) column.ReadOnly = false;
+            for (int i = 0; i < schema.Rows.Count; i++)
+            {
+                schema.Rows[i]["DataType"] = GetFieldType(i);
+                schema.Rows[i]["IsKey"] = schema.Rows[i]["IsUnique"] = false;
+            }
+            return schema;
         }
 
         public override int GetValues(object[] values)

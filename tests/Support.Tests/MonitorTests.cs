@@ -18,7 +18,16 @@ namespace Support.Tests
                 string repository = monitor.Root.Combine("repository");
                 Assert.True(Directory.Exists(repository));
                 Assert.True(File.Exists(Path.Combine(repository, "main.sdf")));
-                int id = monitor.AddRequest("REQ-1");
+                // Two of each, so that the rows after the first are read from a buffered reader.
+                int id = monitor.AddRequest("REQ-1", typeDoc: "План", objDef: "Участок 5");
+                monitor.AddRequest("REQ-2", typeDoc: "Схема", objDef: "Участок 6");
+                DatabaseStore.GetInstance().CreateEvent(Status("REQ-1", "e1", new DateTime(2026, 1, 1, 10, 0, 0), "01013", "Принят"));
+                DatabaseStore.GetInstance().CreateEvent(Status("REQ-1", "e2", new DateTime(2025, 12, 31), "999", "Отправлен"));
+                monitor.Root.Write(Path.Combine("repository", "System", "Find.txt"), UserDocumentTests.Rules);
+                monitor.Root.Write(Path.Combine("repository", "docs", "extract.xml"),
+                    "<Extract><Parcel CadastralNumber=\"77:01:1:15\"><DateCreated>2026-03-01</DateCreated></Parcel></Extract>");
+                monitor.Root.Write(Path.Combine("repository", "docs", "plan.xml"), "<Plan><Title><Kind>Межевой план</Kind><Object Number=\"50:20:7\"/></Title></Plan>");
+                Assert.Equal(2, monitor.Kernel.GetUserDocuments().Count);
                 monitor.Kernel.UpdateSpanTime = TimeSpan.FromMinutes(5);
                 monitor.Detach();
 
@@ -28,6 +37,14 @@ namespace Support.Tests
                 monitor.Attach(true);
                 Assert.Equal("REQ-1", monitor.Kernel.GetRequest(id).RequestNumber);
                 Assert.Equal(TimeSpan.FromMinutes(5), monitor.Kernel.UpdateSpanTime);
+                string warning = null;
+                Assert.Equal(new[] { "План Участок 5", "Схема Участок 6" },
+                    monitor.Kernel.GetRequests(ref warning).Values.Single().Select(r => r.CommentReq).OrderBy(c => c).ToArray());
+                Assert.Equal(new[] { "01013 Принят " + new DateTime(2026, 1, 1, 10, 0, 0), "999 Отправлен " + new DateTime(2025, 12, 31) },
+                    monitor.Kernel.GetStatusEvents(id).Select(e => e.StatusCode + " " + e.Message + " " + e.DateTime).OrderBy(e => e).ToArray());
+                Assert.Equal(new[] { "Выписка из ЕГРН|77:01:1:15|" + new DateTime(2026, 3, 1), "Межевой план|50:20:7|" },
+                    monitor.Kernel.GetUserDocuments(false).Select(d => d.DocumentType + "|" + d.ObjectDefinition + "|" + d.ObjDate).OrderBy(d => d).ToArray());
+                Assert.False(DBUtils.CanBeDeleted(id));
             }
         }
 

@@ -9,7 +9,7 @@ namespace Support.Tests
 {
     public class UserDocumentTests
     {
-        const string Rules =
+        internal const string Rules =
             "[Extract{TypeDoc:Выписка из ЕГРН}]\n<Extract>\n  <Parcel attr=\"CadastralNumber:ObjDef\" elem=\"DateCreated:Date\"/>\n</Extract>\n[Extract]\n" +
             "[Plan]\n<Plan>\n  <Title elem=\"Kind:TypeDoc\" elem_attr=\"Number:ObjDef\"/>\n</Plan>\n[Plan]\n";
 
