@@ -45,7 +45,7 @@ namespace Support.Tests
             var stream = new MemoryStream();
             using (var zip = new ZipOutputStream(stream))
             {
-                zip.PutNextEntry(new ZipEntry(entryName));
+                zip.PutNextEntry(new ZipEntry(entryName) { DateTime = new DateTime(2020, 1, 1) });
                 var bytes = System.Text.Encoding.UTF8.GetBytes(text);
                 zip.Write(bytes, 0, bytes.Length);
             }
