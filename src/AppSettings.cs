@@ -88,23 +88,24 @@ namespace Support
 
         private void LoadSettings()
         {
-            var config = GetSettingsRegistry();
-
-            FileSystemRepository = config.GetValue(FileRepPathKey, _fileSystemRepositoryPath).ToString();
-            DatabasePath = config.GetValue(DBPathKey, _dataBasePath).ToString();
-            // The interval is kept as TimeSpan.ToString text, so "01:00:00" parses back to one
-            // hour; an edited value that fails to parse throws here.
-            UpdateSpanTime = TimeSpan.Parse(config.GetValue(UpdateTimeKey, _updateSpanTime).ToString());
-
+            using (var config = GetSettingsRegistry())
+            {
+                FileSystemRepository = config.GetValue(FileRepPathKey, _fileSystemRepositoryPath).ToString();
+                DatabasePath = config.GetValue(DBPathKey, _dataBasePath).ToString();
+                // The interval is kept as TimeSpan.ToString text, so "01:00:00" parses back to one
+                // hour; an edited value that fails to parse throws here.
+                UpdateSpanTime = TimeSpan.Parse(config.GetValue(UpdateTimeKey, _updateSpanTime).ToString());
+            }
         }
 
         private void SaveSettings()
         {
-            var key = GetSettingsRegistry();
-
-            key.SetValue(FileRepPathKey, FileSystemRepository);
-            key.SetValue(DBPathKey, DatabasePath);
-            key.SetValue(UpdateTimeKey, UpdateSpanTime.ToString());
+            using (var key = GetSettingsRegistry())
+            {
+                key.SetValue(FileRepPathKey, FileSystemRepository);
+                key.SetValue(DBPathKey, DatabasePath);
+                key.SetValue(UpdateTimeKey, UpdateSpanTime.ToString());
+            }
         }
 
         public event PathChanged FileSystemRepositoryChanged;

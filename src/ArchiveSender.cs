@@ -61,35 +61,36 @@ namespace Support
     }
 
     /// <summary>
-    /// Copies the archive into "&lt;chosen&gt;\Запрос_&lt;name without .zip&gt;" and writes the
-    /// parameters beside it as an .xml with the same base name. Closing the dialog without a path
-    /// does nothing.
+    /// Copies the archive into "&lt;chosen&gt;\Запрос_&lt;name without its extension&gt;" and writes
+    /// the parameters beside it as an .xml with the same base name. Cancelling the dialog, or
+    /// closing it without a path, does nothing.
     /// </summary>
     public void SaveToFolder(RequestParams reqParams)
     {
-      var folderDialog = new FolderBrowserDialog {ShowNewFolderButton = true};
-      string folderPath = Utils.GetArchiveFolderPath();
-      if (!string.IsNullOrEmpty(folderPath))
+      using (var folderDialog = new FolderBrowserDialog {ShowNewFolderButton = true})
       {
-        folderDialog.SelectedPath = folderPath;
-      }
-      folderDialog.ShowDialog();
-      if (string.IsNullOrEmpty(folderDialog.SelectedPath)) return;
-      Utils.SaveArchiveFolderPath(folderDialog.SelectedPath);
-      var destFolder = new DirectoryInfo(folderDialog.SelectedPath);
-      var file = new FileInfo(reqParams.ArhivePath);
-      string targetPath = string.Format("{0}\\Запрос_{1}",
-                                        folderDialog.SelectedPath,
-                                        file.Name.Replace(".zip", ""));
-      Directory.CreateDirectory(targetPath);
-      string targetFile = string.Format("{0}\\{1}", targetPath, file.Name);
-      File.Copy(reqParams.ArhivePath, targetFile, true);
+        string folderPath = Utils.GetArchiveFolderPath();
+        if (!string.IsNullOrEmpty(folderPath))
+        {
+          folderDialog.SelectedPath = folderPath;
+        }
+        if (folderDialog.ShowDialog() != DialogResult.OK) return;
+        if (string.IsNullOrEmpty(folderDialog.SelectedPath)) return;
+        Utils.SaveArchiveFolderPath(folderDialog.SelectedPath);
+        var destFolder = new DirectoryInfo(folderDialog.SelectedPath);
+        var file = new FileInfo(reqParams.ArhivePath);
+        string targetPath = string.Format("{0}\\Запрос_{1}",
+                                          folderDialog.SelectedPath,
+                                          Path.GetFileNameWithoutExtension(file.Name));
+        Directory.CreateDirectory(targetPath);
+        string targetFile = string.Format("{0}\\{1}", targetPath, file.Name);
+        File.Copy(reqParams.ArhivePath, targetFile, true);
 
-      reqParams.ArhivePath = targetFile;
-      // Replaces every ".zip" in the full path, not only the extension, so a folder containing
-      // ".zip" would also be changed.
-      string xmlFileName = targetFile.Replace(".zip", ".xml");
-      reqParams.SaveParamsToFile(xmlFileName, _docDir);
+        reqParams.ArhivePath = targetFile;
+        // Only the extension changes, so a folder whose name contains ".zip" stays as it is.
+        string xmlFileName = Path.ChangeExtension(targetFile, ".xml");
+        reqParams.SaveParamsToFile(xmlFileName, _docDir);
+      }
     }
 
     /// <summary>

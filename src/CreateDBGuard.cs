@@ -33,40 +33,41 @@ namespace Support
 
     private static void DropTables(Main db)
     {
-      // Each batch stops at its first failing statement and the error is ignored, so on an already
-      // updated database the remaining statements in that batch are skipped.
-      try
-      {
-        db.ExecuteCommand("DROP TABLE [RequestRegionTypeDictionare];");
-        db.ExecuteCommand("DROP TABLE [RequestTypeDictionary];");
-        db.ExecuteCommand("DROP TABLE[CurrentVersion];");
-        db.ExecuteCommand("ALTER TABLE[Requests] DROP COLUMN[InnerVersion];");
-      }
-      catch (Exception) { }
+      // Each statement runs on its own and its error is ignored, so a step that is already done
+      // (a table already dropped or added) does not stop the steps after it.
+      Execute(db, "DROP TABLE [RequestRegionTypeDictionare];");
+      Execute(db, "DROP TABLE [RequestTypeDictionary];");
+      Execute(db, "DROP TABLE[CurrentVersion];");
+      Execute(db, "ALTER TABLE[Requests] DROP COLUMN[InnerVersion];");
     }
 
     private static void AddTables(Main db)
     {
+      Execute(db, "CREATE TABLE [DocumentType] ( [IdDocType] int IDENTITY(1, 1) NOT NULL, [DocType] nvarchar(100) NOT NULL);");
+      Execute(db, "ALTER TABLE [DocumentType] ADD CONSTRAINT [PK_DocumentType] PRIMARY KEY ([IdDocType]);");
+
+      Execute(db, "CREATE TABLE[ObjectDefinition] ([IdObjDef] int IDENTITY (1, 1) NOT NULL, [ObjDef] nvarchar(50) NOT NULL);");
+      Execute(db, "ALTER TABLE[ObjectDefinition] ADD CONSTRAINT[PK_ObjectDefinition] PRIMARY KEY ([IdObjDef]);");
+
+      // The new Requests columns are nullable and use ON DELETE SET NULL, so rows already in the
+      // table stay valid.
+      Execute(db, "ALTER TABLE [Requests] ADD [IdDocType] int NULL ;");
+      Execute(db, "ALTER TABLE [Requests] ADD CONSTRAINT [FK_DOD_TYPE_2_REQ] FOREIGN KEY ([IdDocType]) REFERENCES [DocumentType]([IdDocType]) ON DELETE SET NULL ON UPDATE CASCADE;");
+      Execute(db, "ALTER TABLE[Requests] ADD[IdObjDef] int NULL;");
+      Execute(db, "ALTER TABLE[Requests] ADD CONSTRAINT[FK_OBJ_DEF_2_REQUEST] FOREIGN KEY ([IdObjDef]) REFERENCES[ObjectDefinition]([IdObjDef]) ON DELETE SET NULL ON UPDATE CASCADE;");
+
+      Execute(db, "CREATE TABLE[UserDocuments] (  [IdUserDoc] int IDENTITY (1, 1) NOT NULL, [DocPath] nvarchar(300) NOT NULL, [IdDocType] int NULL, [IdObjDef] int NULL);");
+      Execute(db, "ALTER TABLE[UserDocuments] ADD CONSTRAINT[PK_UserDocuments] PRIMARY KEY ([IdUserDoc]);");
+      Execute(db, "ALTER TABLE[UserDocuments] ADD CONSTRAINT[FK_DOD_TYPE_2_DOCS] FOREIGN KEY ([IdDocType]) REFERENCES[DocumentType]([IdDocType]) ON DELETE NO ACTION ON UPDATE CASCADE;");
+      Execute(db, "ALTER TABLE[UserDocuments] ADD CONSTRAINT[FK_OBJ_DEF_2_DOCS] FOREIGN KEY ([IdObjDef]) REFERENCES[ObjectDefinition]([IdObjDef]) ON DELETE NO ACTION ON UPDATE CASCADE;");
+      Execute(db, "ALTER TABLE[UserDocuments] ADD[DocDate] datetime NULL;");
+    }
+
+    private static void Execute(Main db, string command)
+    {
       try
       {
-        db.ExecuteCommand("CREATE TABLE [DocumentType] ( [IdDocType] int IDENTITY(1, 1) NOT NULL, [DocType] nvarchar(100) NOT NULL);");
-        db.ExecuteCommand("ALTER TABLE [DocumentType] ADD CONSTRAINT [PK_DocumentType] PRIMARY KEY ([IdDocType]);");
-
-        db.ExecuteCommand("CREATE TABLE[ObjectDefinition] ([IdObjDef] int IDENTITY (1, 1) NOT NULL, [ObjDef] nvarchar(50) NOT NULL);");
-        db.ExecuteCommand("ALTER TABLE[ObjectDefinition] ADD CONSTRAINT[PK_ObjectDefinition] PRIMARY KEY ([IdObjDef]);");
-
-        // The new Requests columns are nullable and use ON DELETE SET NULL, so rows already in the
-        // table stay valid.
-        db.ExecuteCommand("ALTER TABLE [Requests] ADD [IdDocType] int NULL ;");
-        db.ExecuteCommand("ALTER TABLE [Requests] ADD CONSTRAINT [FK_DOD_TYPE_2_REQ] FOREIGN KEY ([IdDocType]) REFERENCES [DocumentType]([IdDocType]) ON DELETE SET NULL ON UPDATE CASCADE;");
-        db.ExecuteCommand("ALTER TABLE[Requests] ADD[IdObjDef] int NULL;");
-        db.ExecuteCommand("ALTER TABLE[Requests] ADD CONSTRAINT[FK_OBJ_DEF_2_REQUEST] FOREIGN KEY ([IdObjDef]) REFERENCES[ObjectDefinition]([IdObjDef]) ON DELETE SET NULL ON UPDATE CASCADE;");
-
-        db.ExecuteCommand("CREATE TABLE[UserDocuments] (  [IdUserDoc] int IDENTITY (1, 1) NOT NULL, [DocPath] nvarchar(300) NOT NULL, [IdDocType] int NULL, [IdObjDef] int NULL);");
-        db.ExecuteCommand("ALTER TABLE[UserDocuments] ADD CONSTRAINT[PK_UserDocuments] PRIMARY KEY ([IdUserDoc]);");
-        db.ExecuteCommand("ALTER TABLE[UserDocuments] ADD CONSTRAINT[FK_DOD_TYPE_2_DOCS] FOREIGN KEY ([IdDocType]) REFERENCES[DocumentType]([IdDocType]) ON DELETE NO ACTION ON UPDATE CASCADE;");
-        db.ExecuteCommand("ALTER TABLE[UserDocuments] ADD CONSTRAINT[FK_OBJ_DEF_2_DOCS] FOREIGN KEY ([IdObjDef]) REFERENCES[ObjectDefinition]([IdObjDef]) ON DELETE NO ACTION ON UPDATE CASCADE;");
-        db.ExecuteCommand("ALTER TABLE[UserDocuments] ADD[DocDate] datetime NULL;");
+        db.ExecuteCommand(command);
       }
       catch (Exception) { }
     }

@@ -100,10 +100,10 @@ namespace Support
             // Простой элемент (т. е. дочерний элемент текущего элемента без указания глубины. 
             // Глубину поиска, если она есть, нужно указвать при определении типа библиотеки)
             var child = FindChild(bit.ParamName.Split('\\'), element);
-            if (child != null)
+            // The same parameter found again in one document, e.g. in a repeated section, keeps
+            // its first value.
+            if (child != null && !FillParams.ContainsKey(bit.UserName))
             {
-              // Dictionary.Add throws on a duplicate UserName, so the same parameter found twice
-              // in one document fails the parse.
               FillParams.Add(bit.UserName, child.Value);
             }
             break;
@@ -132,7 +132,7 @@ namespace Support
             var child3 = FindChild(bit.ParamName.Split('\\'), searchInEl);
             if (child3 != null)
             {
-              FillParams.Add(bit.UserName, child3.Value);
+              if (!FillParams.ContainsKey(bit.UserName)) FillParams.Add(bit.UserName, child3.Value);
               if (anketaElement == null)
               {
                 anketaElement = child3;
@@ -191,8 +191,8 @@ namespace Support
     }
 
     /// <summary>
-    /// Stores the first attribute of the element whose name matches and reports whether one was
-    /// found; child elements are not searched.
+    /// Stores the first attribute of the element whose name matches, unless the parameter already
+    /// has a value, and reports whether one was found; child elements are not searched.
     /// </summary>
     private bool FindInfo(FillInfo fillInfo, XElement element)
     {
@@ -200,7 +200,7 @@ namespace Support
       {
         if (Helper.EqualNames(fillInfo.ParamName, attribute.Name.LocalName.ToString()))
         {
-          FillParams.Add(fillInfo.UserName, attribute.Value);
+          if (!FillParams.ContainsKey(fillInfo.UserName)) FillParams.Add(fillInfo.UserName, attribute.Value);
           return true;
         }
       }

@@ -45,7 +45,7 @@ namespace Support
       int iend = strLine.IndexOf(']', ibeg);
       if(iend == -1) return null;
       --iend;
-      if (iend > ibeg) return strLine.Substring(ibeg, iend - ibeg + 1).Trim();
+      if (iend >= ibeg) return strLine.Substring(ibeg, iend - ibeg + 1).Trim();
       return null;
     }
 

@@ -19,11 +19,14 @@ namespace Support
             try
             { 
                 dummyPipe.Connect(3000);
-                dummyPipe.Dispose();
             }
             catch (TimeoutException)
             {
                 return false;
+            }
+            finally
+            {
+                dummyPipe.Dispose();
             }
             return true;
         }

@@ -222,7 +222,7 @@ namespace Support
         return new List<RegionNode>();
       }
 
-      using (FileStream file = new FileStream(regionCodesPath, FileMode.Open))
+      using (FileStream file = new FileStream(regionCodesPath, FileMode.Open, FileAccess.Read))
       {
         var structure = new List<string>();
         structure.Add("xs:schema");
@@ -264,7 +264,7 @@ namespace Support
         return new List<RequestTypeNode>();
       }
 
-      using (FileStream file = new FileStream(reqTypsPath, FileMode.Open))
+      using (FileStream file = new FileStream(reqTypsPath, FileMode.Open, FileAccess.Read))
       {
         var structure = new List<string>();
         structure.Add("xs:schema");

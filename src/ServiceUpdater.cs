@@ -47,6 +47,8 @@ namespace Support
 		/// </summary>
 		public static void Destroy()
 		{
+			// The timer is stopped with the instance; Init starts a new one.
+			if (_updater != null) _updater._timer.Dispose();
 			_updater = null;
 		}
 
@@ -160,6 +162,9 @@ namespace Support
 				}
 				catch (Exception)
 				{
+					// The events after one that could not be stored are left too, so the next sync
+					// fetches them again from the last stored event instead of skipping it.
+					break;
 				}
 			}
 

@@ -59,7 +59,7 @@ namespace Support
         FileInfo fi = new FileInfo(archiveFullPath);
         // Each archive unpacks into a subfolder named after it without the extension, so nested
         // archives get separate folders.
-        string archiveDir = fi.Name.Replace(fi.Extension, "");
+        string archiveDir = Path.GetFileNameWithoutExtension(fi.Name);
         outFolder = Path.Combine(outFolder, archiveDir);
         Directory.CreateDirectory(outFolder);
 

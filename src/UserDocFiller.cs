@@ -114,16 +114,17 @@ namespace Support
 
         Dictionary<string, string> filesInfo = new Dictionary<string, string>();
         // For archives the record is stored under the "archive#entry" path rather than the
-        // temporary extracted path.
-        UnpackZip.Unpack(fi.FullName, tmpDirInfo.FullName, filesInfo);
+        // temporary extracted path. An archive that cannot be read in full is skipped, and the
+        // scan goes on.
+        try { UnpackZip.Unpack(fi.FullName, tmpDirInfo.FullName, filesInfo); }
+        catch (Exception) { filesInfo.Clear(); }
         foreach (KeyValuePair<string, string> keyVal in filesInfo)
         {
           DocInnerInfo docInfo = GetDocInfo(keyVal.Key);
           if (docInfo != null && addInfo(keyVal.Value, docInfo.TypeDoc, docInfo.ObjDef, docInfo.DocDate)) result = true;
         }
 
-        // Cleanup errors are ignored; an exception from Unpack skips this and leaves the temp
-        // folder behind.
+        // Cleanup errors are ignored.
         try { tmpDirInfo.Delete(true); }
         catch (Exception) { }
       }

@@ -26,8 +26,10 @@ namespace Support
     /// </summary>
     public static string GetArchiveFolderPath()
     {
-      var key = Registry.CurrentUser.OpenSubKey(CryptoUtilityRegKey);
-      return key == null ? string.Empty : (key.GetValue(ArchiveFolderPathRegKey, "") as string);
+      using (var key = Registry.CurrentUser.OpenSubKey(CryptoUtilityRegKey))
+      {
+        return key == null ? string.Empty : (key.GetValue(ArchiveFolderPathRegKey, "") as string);
+      }
     }
 
     public static void SaveArchiveFolderPath(string path)
@@ -39,7 +41,10 @@ namespace Support
       {
         key = Registry.CurrentUser.CreateSubKey(CryptoUtilityRegKey, RegistryKeyPermissionCheck.ReadWriteSubTree);
       }
-      key.SetValue(ArchiveFolderPathRegKey, path);
+      using (key)
+      {
+        key.SetValue(ArchiveFolderPathRegKey, path);
+      }
     }
 
 
@@ -112,13 +117,14 @@ namespace Support
       var acessRules = security.GetAccessRules(true, true, typeof(NTAccount));
       foreach (FileSystemAccessRule rule in acessRules)
       {
-        // Rebuilt for every rule; WMI failures are swallowed and leave the list empty, so only
-        // rules naming the account directly are then checked.
+        // The groups of the user as "domain\group", rebuilt for every rule; WMI failures are
+        // swallowed and leave the list empty, so only rules naming the account directly are then
+        // checked.
         var lastAccessUsers = new System.Collections.Generic.List<string>();
         try
         {
           var searchRequestBuilder = new System.Text.StringBuilder();
-          searchRequestBuilder.AppendFormat(@"GroupComponent=""Win32_Group.Domain='{0}',Name='{1}'""", domain, user);
+          searchRequestBuilder.AppendFormat(@"PartComponent=""Win32_UserAccount.Domain='{0}',Name='{1}'""", domain, user);
           ManagementObjectSearcher searcher = new ManagementObjectSearcher(
             new SelectQuery("Win32_GroupUser",
                             searchRequestBuilder.ToString()
@@ -126,14 +132,11 @@ namespace Support
 
           foreach (ManagementObject gr in searcher.Get())
           {
-            ManagementPath path = new ManagementPath(gr["PartComponent"].ToString());
-            if (path.ClassName == "Win32_UserAccount")
+            ManagementPath path = new ManagementPath(gr["GroupComponent"].ToString());
+            if (path.ClassName == "Win32_Group")
             {
-              var result =
-                from pathPart in path.RelativePath.Split(',')
-                where pathPart.Contains("Name")
-                select pathPart;
-              lastAccessUsers.AddRange(result);
+              var group = new ManagementObject(path);
+              lastAccessUsers.Add(string.Format(@"{0}\{1}", group["Domain"], group["Name"]));
             }
           }
         }
@@ -141,7 +144,7 @@ namespace Support
         { }
 
         // Allow rules are never examined; the result is true unless a matching Deny rule is found.
-        if ((rule.IdentityReference == ntAccount || lastAccessUsers.Contains(ntAccount.Value)) 
+        if ((rule.IdentityReference == ntAccount || lastAccessUsers.Contains(rule.IdentityReference.Value, StringComparer.OrdinalIgnoreCase)) 
           && rule.AccessControlType == AccessControlType.Deny)
         {
           FileSystemRights testRights = rule.FileSystemRights;

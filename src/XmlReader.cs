@@ -61,6 +61,11 @@ namespace Support
                 TextReaded(value);
               }
             }
+            // A self-closing element has no end tag, so it is closed here.
+            if (reader.IsEmptyElement && _state.Count > 0)
+            {
+              EndOfElement(reader.Name);
+            }
             break;
 
           case XmlNodeType.EndElement:

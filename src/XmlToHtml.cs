@@ -100,23 +100,26 @@ namespace Support
         arguments += @"""" + tmp + @""" ";
         arguments += @"""" + xslFile + @"""";
 
-        Process outerProcess = new Process();
-        outerProcess.StartInfo.FileName = xslToolPath;
-        outerProcess.StartInfo.Arguments = arguments;
-        outerProcess.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
-        outerProcess.Start();
-        // 30 * 60 * 1000 = 1,800,000 ms. A run is counted as a success only if the tool exits
-        // within this wait and the output file exists.
-        int imin = 30 * 60 * 1000;// 30 минут
-        try
+        using (Process outerProcess = new Process())
         {
-          if (outerProcess.WaitForExit(imin) && File.Exists(tmp))
+          outerProcess.StartInfo.FileName = xslToolPath;
+          outerProcess.StartInfo.Arguments = arguments;
+          outerProcess.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
+          outerProcess.Start();
+          // 30 * 60 * 1000 = 1,800,000 ms. A run is counted as a success only if the tool exits
+          // within this wait and the output file exists; a tool still running then is stopped.
+          int imin = 30 * 60 * 1000;// 30 минут
+          try
           {
-            resPathes.Add(tmp);
-            return true;
+            if (outerProcess.WaitForExit(imin) && File.Exists(tmp))
+            {
+              resPathes.Add(tmp);
+              return true;
+            }
+            if (!outerProcess.HasExited) outerProcess.Kill();
           }
+          catch (Exception) { }
         }
-        catch (Exception) { }
       } 
       catch(Exception) { }
       return false;

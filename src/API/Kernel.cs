@@ -193,7 +193,9 @@ namespace Support.Api
                         {
                             //распаковываем архив
                             Dictionary<string, string> zipedFiles = new Dictionary<string, string>();
-                            UnpackZip.Unpack(docPath, tmpPath, zipedFiles);
+                            // Each archive gets its own numbered subfolder, so archives of the same
+                            // name from different folders do not overwrite each other's entries.
+                            UnpackZip.Unpack(docPath, Path.Combine(tmpPath, unpackedZip.Count.ToString()), zipedFiles);
                             foreach (KeyValuePair<string, string> item in zipedFiles)
                             {
                                 // Keys are lower-cased so protocol names that differ only in case

@@ -37,6 +37,22 @@ namespace Support.Tests
         }
 
         [Fact]
+        public void FilesOpenForReadingElsewhereAndValuesOfSelfClosingNodesAreRead()
+        {
+            string regionsPath = _repository.Write(Path.Combine("System", "RegionCode.xsd"), Schemas.Codes("77", "Москва", "50", "Московская область")
+                .Replace("<xs:documentation>Москва</xs:documentation>", "<xs:documentation value=\"Москва\"/>"));
+            string typesPath = _repository.Write(Path.Combine("System", "ReqType.xsd"), Schemas.Codes("558101010000", "Выписка из ЕГРН"));
+            string warning = null;
+
+            using (File.Open(regionsPath, FileMode.Open, FileAccess.Read, FileShare.Read))
+            using (File.Open(typesPath, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                Assert.Equal(new[] { "77:Москва", "50:Московская область" }, RequestTypeRegionCodeGetter.GetRegions(ref warning).Select(r => r.RegionCode + ":" + r.RegionName));
+                Assert.Equal("558101010000", RequestTypeRegionCodeGetter.GetRequestTypes(ref warning).Single().TypeCode);
+            }
+        }
+
+        [Fact]
         public void MissingFilesAddWarningsAndGiveEmptyLists()
         {
             Directory.CreateDirectory(_repository.Combine("System"));

@@ -49,6 +49,25 @@ namespace Support.Tests
         }
 
         [Fact]
+        public void DatabaseOfAnEarlierLayoutIsBroughtUpToDateOnTheNextStart()
+        {
+            using (var monitor = new AttachedKernel())
+            {
+                monitor.Detach();
+                using (var db = new Main(monitor.Root.Combine("repository", "main.sdf")))
+                {
+                    db.ExecuteCommand("ALTER TABLE [UserDocuments] DROP COLUMN [DocDate]");
+                }
+                monitor.Attach(false);
+                monitor.Root.Write(Path.Combine("repository", "System", "Find.txt"), UserDocumentTests.Rules);
+                monitor.Root.Write(Path.Combine("repository", "docs", "extract.xml"),
+                    "<Extract><Parcel CadastralNumber=\"77:01:1:15\"><DateCreated>2026-03-01</DateCreated></Parcel></Extract>");
+
+                Assert.Equal(new DateTime(2026, 3, 1), monitor.Kernel.GetUserDocuments().Single().ObjDate);
+            }
+        }
+
+        [Fact]
         public void RequestSentOverThePipeIsCopiedAndStored()
         {
             using (var monitor = new AttachedKernel(withPipeServer: true))

@@ -87,25 +87,32 @@ namespace Support.Tests
         }
 
         [Fact]
-        public void RefusedRequestIsSavedForLaterWhenTheUserAgrees()
+        public void RefusedRequestIsSavedForLaterWhenTheUserAgreesAndChoosesTheFolder()
         {
             using (var dir = new TempFolder())
-            using (var dialogs = new DialogAnswerer(new Dictionary<string, DialogResult> { { "Ошибка", DialogResult.Yes } }))
             {
                 Utils.SaveArchiveFolderPath(dir.Combine("deferred"));
                 var archive = dir.Write("req.zip", "zip bytes");
                 var parameters = new RequestParams { Region = "", RequestType = "558101010000", Okato = "45286555000", ObjDef = "Участок" };
+                using (new DialogAnswerer(new Dictionary<string, DialogResult> { { "Ошибка", DialogResult.Yes } }))
+                {
+                    Assert.False(new ArchiveSender(dir.Combine("docs"), archive).Send(parameters));
+                }
+                Assert.False(Directory.Exists(dir.Combine("deferred")));
 
-                Assert.False(new ArchiveSender(dir.Combine("docs"), archive).Send(parameters));
+                using (var dialogs = new DialogAnswerer(new Dictionary<string, DialogResult> { { "Ошибка", DialogResult.Yes }, { "Browse For Folder", DialogResult.OK } }))
+                {
+                    Assert.False(new ArchiveSender(dir.Combine("docs"), archive).Send(parameters));
 
-                Assert.Contains("Ошибка", dialogs.Seen);
-                string saved = dir.Combine("deferred", "Запрос_req", "req.xml");
-                Assert.True(File.Exists(dir.Combine("deferred", "Запрос_req", "req.zip")));
-                var loaded = new RequestParams();
-                Assert.Equal(dir.Combine("docs"), loaded.LoadParamsFromFile(saved));
-                Assert.Equal("Участок", loaded.ObjDef);
-                Assert.Equal("558101010000", loaded.RequestType);
-                Assert.EndsWith("req.zip", loaded.ArhivePath);
+                    Assert.Contains("Ошибка", dialogs.Seen);
+                    string saved = dir.Combine("deferred", "Запрос_req", "req.xml");
+                    Assert.True(File.Exists(dir.Combine("deferred", "Запрос_req", "req.zip")));
+                    var loaded = new RequestParams();
+                    Assert.Equal(dir.Combine("docs"), loaded.LoadParamsFromFile(saved));
+                    Assert.Equal("Участок", loaded.ObjDef);
+                    Assert.Equal("558101010000", loaded.RequestType);
+                    Assert.EndsWith("req.zip", loaded.ArhivePath);
+                }
             }
         }
 
@@ -158,6 +165,28 @@ namespace Support.Tests
                 RegistryService.Add("status?request=" + number + "&code=01016&message=later");
                 monitor.Kernel.Synchronization(true);
                 Assert.Equal(2, monitor.Kernel.GetStatusEvents(id).Count);
+            }
+        }
+
+        [Fact]
+        public void EventThatCannotBeStoredIsFetchedAgainWithTheEventsAfterIt()
+        {
+            using (var monitor = new AttachedKernel(withPipeServer: true))
+            {
+                string number = SendRequest(monitor);
+                int id = DatabaseStore.GetInstance().GetRequestList().Single().RequestID;
+                string documentEvent = RegistryService.Add("document?request=" + number + "&type=Выписка&num=15&name=out.xml", RegistryService.Zip("out.xml", "<out/>"));
+                RegistryService.Add("status?request=" + number + "&code=01013&message=later");
+                string inboxFile = FileSystemRepository.GetInstance().GetInboxFilePath(number, documentEvent);
+                Directory.CreateDirectory(inboxFile);
+
+                monitor.Kernel.Synchronization(false);
+                Assert.Empty(monitor.Kernel.GetStatusEvents(id));
+
+                Directory.Delete(inboxFile);
+                monitor.Kernel.Synchronization(false);
+                Assert.Equal("out.xml", monitor.Kernel.GetDocuments(id).Single().DocumentName);
+                Assert.Equal("01013", monitor.Kernel.GetStatusEvents(id).Single().StatusCode);
             }
         }
 

@@ -114,6 +114,20 @@ namespace Support.Tests
             }
         }
 
+        [Fact]
+        public void RepeatedRuleElementsGiveTheFirstValuesAndABrokenArchiveIsSkipped()
+        {
+            using (var monitor = new AttachedKernel())
+            {
+                monitor.Root.Write(Path.Combine("repository", "System", "Find.txt"), Rules);
+                monitor.Root.Write(Path.Combine("repository", "docs", "two.xml"), "<Extract><Parcel CadastralNumber=\"77:1\"><DateCreated>2026-03-01</DateCreated></Parcel>" +
+                    "<Parcel CadastralNumber=\"77:2\"><DateCreated>2026-03-02</DateCreated></Parcel></Extract>");
+                monitor.Root.Write(Path.Combine("repository", "docs", "broken.zip"), "not an archive");
+
+                Assert.Equal("docs/two.xml|Выписка из ЕГРН|77:1|2026-03-01", Describe(monitor.Kernel.GetUserDocuments().Single()));
+            }
+        }
+
         [Theory]
         [InlineData("missing")]
         [InlineData("unclosed")]
@@ -195,12 +209,14 @@ namespace Support.Tests
                 File.WriteAllText(Path.Combine(docs, "a.xml"), "<?xml-stylesheet type=\"text/xsl\" href=\"Extract.xsl\"?><Extract><Parcel CadastralNumber=\"77:1\"/></Extract>");
                 File.WriteAllText(Path.Combine(docs, "b.xml"), "<?xml-stylesheet type=\"text/xsl\" href=\"plan.xsl\"?><Extract><Parcel CadastralNumber=\"77:2\"/></Extract>");
                 File.WriteAllBytes(Path.Combine(docs, "c.zip"), RegistryService.Zip("c.xml", "<?xml-stylesheet type=\"text/xsl\" href=\"extract.xsl\"?><Extract><Parcel CadastralNumber=\"77:3\"/></Extract>"));
+                Directory.CreateDirectory(Path.Combine(docs, "sub"));
+                File.WriteAllBytes(Path.Combine(docs, "sub", "c.zip"), RegistryService.Zip("c.xml", "<?xml-stylesheet type=\"text/xsl\" href=\"extract.xsl\"?><Extract><Parcel CadastralNumber=\"77:4\"/></Extract>"));
                 var indexed = monitor.Kernel.GetUserDocuments().OrderBy(d => d.DocPath).ToList();
-                Assert.Equal(3, indexed.Count);
+                Assert.Equal(4, indexed.Count);
 
                 var result = monitor.Kernel.UserDocs2Html(indexed, MonitorPath);
 
-                Assert.Equal(new[] { "77:1", "77:3" }, result.Key.Select(Html).ToArray());
+                Assert.Equal(new[] { "77:1", "77:3", "77:4" }, result.Key.Select(Html).ToArray());
                 Assert.Equal(new[] { Path.Combine(docs, "b.xml") }, result.Value.ToArray());
             }
         }
