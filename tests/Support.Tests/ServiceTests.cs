@@ -94,12 +94,6 @@ namespace Support.Tests
                 Utils.SaveArchiveFolderPath(dir.Combine("deferred"));
                 var archive = dir.Write("req.zip", "zip bytes");
                 var parameters = new RequestParams { Region = "", RequestType = "558101010000", Okato = "45286555000", ObjDef = "Участок" };
-                using (new DialogAnswerer(new Dictionary<string, DialogResult> { { "Ошибка", DialogResult.Yes } }))
-                {
-                    Assert.False(new ArchiveSender(dir.Combine("docs"), archive).Send(parameters));
-                }
-                Assert.False(Directory.Exists(dir.Combine("deferred")));
-
                 using (var dialogs = new DialogAnswerer(new Dictionary<string, DialogResult> { { "Ошибка", DialogResult.Yes }, { "Browse For Folder", DialogResult.OK } }))
                 {
                     Assert.False(new ArchiveSender(dir.Combine("docs"), archive).Send(parameters));
@@ -113,6 +107,13 @@ namespace Support.Tests
                     Assert.Equal("558101010000", loaded.RequestType);
                     Assert.EndsWith("req.zip", loaded.ArhivePath);
                 }
+
+                Directory.Delete(dir.Combine("deferred"), true);
+                using (new DialogAnswerer())
+                {
+                    new ArchiveSender(dir.Combine("docs"), archive).SaveToFolder(parameters);
+                }
+                Assert.False(Directory.Exists(dir.Combine("deferred")));
             }
         }
 
