@@ -424,7 +424,7 @@ namespace Support {
             var missedFiles = RemoveInvalidUserDocs();
             // Any stored path containing the given text counts as known, so this is a substring
             // match.
-            Func<string, bool> isValidPath = path => {
+            Func<string, bool> presentInfo = path => {
                 return db.UserDocuments.FirstOrDefault(e => e.DocPath.Contains(path)) != null;
             };
             Func<string, string, string, DateTime?, bool> addDocAction =
@@ -440,7 +440,7 @@ namespace Support {
                 };
             var fillAction = new UserDocFiller();
             // Changes are submitted only when the filler reports success.
-            if(fillAction.FillDocs(progress, isValidPath, addDocAction, dirPath)) {
+            if(fillAction.FillDocs(progress, presentInfo, addDocAction, dirPath)) {
                 db.SubmitChanges();
             }
             return missedFiles;

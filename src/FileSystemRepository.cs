@@ -221,9 +221,9 @@ namespace Support
 			// The file name is the SHA-1 of the UTF-8 event ID as 20 dash-separated hex pairs, for
 			// example "A9-4A-...". This keeps any event ID filesystem-safe and gives each ID a
 			// stable name. A repeated event ID overwrites the same file through File.Create.
-			var hashstring = SHA1.Create();
-			hashstring.ComputeHash(Encoding.UTF8.GetBytes(eventID));
-			var inboxFileName = BitConverter.ToString(hashstring.Hash);
+			var sha1 = SHA1.Create();
+			sha1.ComputeHash(Encoding.UTF8.GetBytes(eventID));
+			var inboxFileName = BitConverter.ToString(sha1.Hash);
 			return Path.Combine(InboxFolder(requestNumber), inboxFileName + ".zip");
 		}
 

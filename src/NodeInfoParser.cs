@@ -55,18 +55,18 @@ namespace Support
     {
       // "[Doc{type:X}]" gives the block name "doc" and the parameter type=X; keys are lowercased
       // and must be non-empty, with a non-empty value.
-      string[] str1 = inStr.Split('{');
-      string resStr = str1[0].Trim().ToLower();
-      for (int i = 1; i < str1.Length; ++i)
+      string[] parts = inStr.Split('{');
+      string resStr = parts[0].Trim().ToLower();
+      for (int i = 1; i < parts.Length; ++i)
       {
-        int parInd = str1[i].IndexOf(':');
+        int parInd = parts[i].IndexOf(':');
         if (parInd > 0)
         {
-          int endparInd = str1[i].IndexOf('}', parInd + 1);
+          int endparInd = parts[i].IndexOf('}', parInd + 1);
           if (endparInd >= parInd)
           {
-            string nameF = str1[i].Substring(0, parInd);
-            string valF = str1[i].Substring(parInd + 1, endparInd - parInd - 1);
+            string nameF = parts[i].Substring(0, parInd);
+            string valF = parts[i].Substring(parInd + 1, endparInd - parInd - 1);
             if (!string.IsNullOrEmpty(nameF) && !string.IsNullOrEmpty(valF))
             {
               if (blockParams == null) blockParams = new Dictionary<string, string>();

@@ -229,8 +229,8 @@ namespace Support
         structure.Add("xs:simpleType");
         structure.Add("xs:restriction");
         var valueNodes = new List<string> { "xs:enumeration", "xs:documentation" };
-        var readerX = new XmlReader(structure, valueNodes);
-        regionCodes = readerX.Read(file);
+        var xmlReader = new XmlReader(structure, valueNodes);
+        regionCodes = xmlReader.Read(file);
       }
 
       // Each group must hold both xs:documentation and xs:enumeration, otherwise the indexer
@@ -271,8 +271,8 @@ namespace Support
         structure.Add("xs:simpleType");
         structure.Add("xs:restriction");
         var valueNodes = new List<string> { "xs:enumeration", "xs:documentation" };
-        var readerX = new XmlReader(structure, valueNodes);
-        requestTypes = readerX.Read(file);
+        var xmlReader = new XmlReader(structure, valueNodes);
+        requestTypes = xmlReader.Read(file);
       }
 
       // Same shape as the region file; a group lacking either key throws.

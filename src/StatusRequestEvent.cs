@@ -18,40 +18,40 @@ namespace Support
 		public StatusRequestEvent(eventStruct eventInfo, loadEventDetailsOut detailsInfo)
 			: base(eventInfo, EventType.STATUS)
 		{
-			var xtw = new XmlTextReader(new StringReader(detailsInfo.detailsXML));
+			var reader = new XmlTextReader(new StringReader(detailsInfo.detailsXML));
 			// With no resolver, external entities and DTDs in the service XML are never fetched.
-			xtw.XmlResolver = null;
+			reader.XmlResolver = null;
 			try
 			{
 				// 1 means inside code, 2 means inside message, and 0 means neither. Any end tag
 				// resets it, so text in nested elements is ignored. When an element occurs more
 				// than once, the last text wins.
-				int inCode = 0;
-				while (xtw.Read())
+				int section = 0;
+				while (reader.Read())
 				{
-					switch (xtw.NodeType)
+					switch (reader.NodeType)
 					{
 						case XmlNodeType.Element:
-							if (xtw.Name == "code")
+							if (reader.Name == "code")
 							{
-								inCode = 1;
+								section = 1;
 							}
-							if (xtw.Name == "message")
+							if (reader.Name == "message")
 							{
-								inCode = 2;
+								section = 2;
 							}
 							break;
 						case XmlNodeType.EndElement:
-							inCode = 0;
+							section = 0;
 							break;
 						case XmlNodeType.Text:
-							if (inCode == 1)
+							if (section == 1)
 							{
-								StatusCode = xtw.Value;
+								StatusCode = reader.Value;
 							}
-							if (inCode == 2)
+							if (section == 2)
 							{
-								Message = xtw.Value;
+								Message = reader.Value;
 							}
 							break;
 					}

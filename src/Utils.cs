@@ -120,7 +120,7 @@ namespace Support
         // The groups of the user as "domain\group", rebuilt for every rule; WMI failures are
         // swallowed and leave the list empty, so only rules naming the account directly are then
         // checked.
-        var lastAccessUsers = new System.Collections.Generic.List<string>();
+        var userGroups = new System.Collections.Generic.List<string>();
         try
         {
           var searchRequestBuilder = new System.Text.StringBuilder();
@@ -136,7 +136,7 @@ namespace Support
             if (path.ClassName == "Win32_Group")
             {
               var group = new ManagementObject(path);
-              lastAccessUsers.Add(string.Format(@"{0}\{1}", group["Domain"], group["Name"]));
+              userGroups.Add(string.Format(@"{0}\{1}", group["Domain"], group["Name"]));
             }
           }
         }
@@ -144,7 +144,7 @@ namespace Support
         { }
 
         // Allow rules are never examined; the result is true unless a matching Deny rule is found.
-        if ((rule.IdentityReference == ntAccount || lastAccessUsers.Contains(rule.IdentityReference.Value, StringComparer.OrdinalIgnoreCase)) 
+        if ((rule.IdentityReference == ntAccount || userGroups.Contains(rule.IdentityReference.Value, StringComparer.OrdinalIgnoreCase)) 
           && rule.AccessControlType == AccessControlType.Deny)
         {
           FileSystemRights testRights = rule.FileSystemRights;

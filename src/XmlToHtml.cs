@@ -74,16 +74,16 @@ namespace Support
     {
       try
       {
-        XDocument xDoc1 = XDocument.Load(path);
-        XNode ins = xDoc1.Nodes().FirstOrDefault(node => node.NodeType == XmlNodeType.ProcessingInstruction && ((XProcessingInstruction)node).Target == "xml-stylesheet");
+        XDocument xmlDoc = XDocument.Load(path);
+        XNode ins = xmlDoc.Nodes().FirstOrDefault(node => node.NodeType == XmlNodeType.ProcessingInstruction && ((XProcessingInstruction)node).Target == "xml-stylesheet");
         if (ins == null) return false;
 
         // Processing-instruction data is pseudo-attributes, so it is wrapped in a dummy element to
         // parse out href.
-        XDocument xDoc2 = XDocument.Parse(@"<n " + ((XProcessingInstruction)ins).Data + @" />");
-        if (xDoc2 == null) return false;
+        XDocument instructionDoc = XDocument.Parse(@"<n " + ((XProcessingInstruction)ins).Data + @" />");
+        if (instructionDoc == null) return false;
 
-        XAttribute xslPath = xDoc2.Root.Attributes().FirstOrDefault(attr => attr.Name.LocalName == "href");
+        XAttribute xslPath = instructionDoc.Root.Attributes().FirstOrDefault(attr => attr.Name.LocalName == "href");
         if (null == xslPath || !xsltData.Keys.Contains(xslPath.Value.ToLower())) return false;
 
         string xslFile = Path.Combine(xsltDir, xsltData[xslPath.Value.ToLower()]);
@@ -106,12 +106,12 @@ namespace Support
           outerProcess.StartInfo.Arguments = arguments;
           outerProcess.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
           outerProcess.Start();
-          // 30 * 60 * 1000 = 1,800,000 ms. A run is counted as a success only if the tool exits
-          // within this wait and the output file exists; a tool still running then is stopped.
-          int imin = 30 * 60 * 1000;// 30 минут
+          // A run is counted as a success only if the tool exits within this wait and the output
+          // file exists; a tool still running then is stopped.
+          int timeout = 30 * 60 * 1000;// 30 минут
           try
           {
-            if (outerProcess.WaitForExit(imin) && File.Exists(tmp))
+            if (outerProcess.WaitForExit(timeout) && File.Exists(tmp))
             {
               resPathes.Add(tmp);
               return true;
