@@ -77,7 +77,6 @@ namespace Support
         if (folderDialog.ShowDialog() != DialogResult.OK) return;
         if (string.IsNullOrEmpty(folderDialog.SelectedPath)) return;
         Utils.SaveArchiveFolderPath(folderDialog.SelectedPath);
-        var destFolder = new DirectoryInfo(folderDialog.SelectedPath);
         var file = new FileInfo(reqParams.ArhivePath);
         string targetPath = string.Format("{0}\\Запрос_{1}",
                                           folderDialog.SelectedPath,

@@ -60,7 +60,7 @@ namespace Support
 
       // FindNode may also set BlockName through the ref argument, which is what PresentFillInfo
       // later reports.
-      var name = element.Name.LocalName.ToString();
+      var name = element.Name.LocalName;
 
       // Полчаем информацию о задаче
       var node = NodeParser.FindNode(name, ref BlockName);
@@ -160,7 +160,7 @@ namespace Support
 
       foreach (XElement child in element.Elements())
       {
-        if (Helper.EqualNames(name, child.Name.LocalName.ToString()))
+        if (Helper.EqualNames(name, child.Name.LocalName))
         {
           return child;
         }
@@ -198,7 +198,7 @@ namespace Support
     {
       foreach (XAttribute attribute in element.Attributes())
       {
-        if (Helper.EqualNames(fillInfo.ParamName, attribute.Name.LocalName.ToString()))
+        if (Helper.EqualNames(fillInfo.ParamName, attribute.Name.LocalName))
         {
           if (!FillParams.ContainsKey(fillInfo.UserName)) FillParams.Add(fillInfo.UserName, attribute.Value);
           return true;

@@ -69,23 +69,23 @@ namespace Support
     //========================================== Сборка объекта
     public static NodeInfo Build(XElement elem)
     {
-      NodeInfo resInfo = new NodeInfo() { Name = elem.Name.LocalName.ToString(), IsChildLevel = false };
+      NodeInfo resInfo = new NodeInfo() { Name = elem.Name.LocalName, IsChildLevel = false };
       foreach (XAttribute attr in elem.Attributes())
       {
-        switch (attr.Name.LocalName.ToString())
+        switch (attr.Name.LocalName)
         {
           case "attr":
-            resInfo.ParseFillInfo(FillInfo.EParamType.AttrType, attr.Value.ToString()); break;
+            resInfo.ParseFillInfo(FillInfo.EParamType.AttrType, attr.Value); break;
           case "elem":
-            resInfo.ParseFillInfo(FillInfo.EParamType.ElemType, attr.Value.ToString()); break;
+            resInfo.ParseFillInfo(FillInfo.EParamType.ElemType, attr.Value); break;
           case "elem_attr":
-            resInfo.ParseFillInfo(FillInfo.EParamType.ElemAttrType, attr.Value.ToString()); break;
+            resInfo.ParseFillInfo(FillInfo.EParamType.ElemAttrType, attr.Value); break;
           case "elem_elem":
-            resInfo.ParseFillInfo(FillInfo.EParamType.ElemElemType, attr.Value.ToString()); break;
+            resInfo.ParseFillInfo(FillInfo.EParamType.ElemElemType, attr.Value); break;
           case "level_child":
             resInfo.IsChildLevel = true; break;
           case "name":
-            resInfo.ExportName = attr.Value.ToString(); break;
+            resInfo.ExportName = attr.Value; break;
         }
       }
       return resInfo;

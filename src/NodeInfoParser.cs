@@ -142,7 +142,7 @@ namespace Support
     // Заканчивается очередной node
     public void FinishNewElement(XElement element)
     {
-      EndElement(element.Name.LocalName.ToString());
+      EndElement(element.Name.LocalName);
     }
 
     /// <summary>

@@ -69,8 +69,7 @@ namespace Support
 
         private void InitServer()
         {
-            var ts = new ThreadStart(PipeConnection);
-            _listenerThread = new Thread(ts);
+            _listenerThread = new Thread(PipeConnection);
             _listenerThread.SetApartmentState(ApartmentState.STA);
             _listenerThread.IsBackground = true;
             _listenerThread.Start();
@@ -112,7 +111,7 @@ namespace Support
                 int numBytes;
                 // One message per connection: the client closes its end after writing it, so Read
                 // returns 0 at the message's end.
-                while ((numBytes = _pipe.Read(bs, 0, 512)) > 0)
+                while ((numBytes = _pipe.Read(bs, 0, bs.Length)) > 0)
                 {
                     // Chunks are decoded separately, which is sound only because the payload is
                     // Base64 ASCII that no multi-byte character can split.

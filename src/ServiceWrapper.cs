@@ -46,7 +46,7 @@ namespace Support
 			// The whole archive file is read into memory; a missing file throws here, outside the
 			// try block.
 			var input = new createRequestIn { region = p.Region, requestType = p.RequestType, okato = p.Okato, oktmo = p.Oktmo, requestData = File.ReadAllBytes(p.ArhivePath)};
-			var output = new createRequestOut();
+			createRequestOut output;
 			try
 			{
 				output = _ws.createRequest(input);

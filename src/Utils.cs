@@ -113,7 +113,7 @@ namespace Support
       }
       string domain = SystemInformation.UserDomainName;
       string user = SystemInformation.UserName;
-      NTAccount ntAccount = new NTAccount(SystemInformation.UserDomainName, SystemInformation.UserName);
+      NTAccount ntAccount = new NTAccount(domain, user);
       var acessRules = security.GetAccessRules(true, true, typeof(NTAccount));
       foreach (FileSystemAccessRule rule in acessRules)
       {
