@@ -94,7 +94,7 @@ namespace Support
         private void PipeConnection()
         {
             _pipe = new NamedPipeServerStream(PipeServerStreamName, PipeDirection.In, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
-            byte[] bs = new byte[512];
+            byte[] buffer = new byte[512];
 
             while (true)
             {
@@ -111,19 +111,19 @@ namespace Support
                 int numBytes;
                 // One message per connection: the client closes its end after writing it, so Read
                 // returns 0 at the message's end.
-                while ((numBytes = _pipe.Read(bs, 0, bs.Length)) > 0)
+                while ((numBytes = _pipe.Read(buffer, 0, buffer.Length)) > 0)
                 {
                     // Chunks are decoded separately, which is sound only because the payload is
                     // Base64 ASCII that no multi-byte character can split.
-                    message += Encoding.Default.GetString(bs, 0, numBytes);
+                    message += Encoding.Default.GetString(buffer, 0, numBytes);
                 }
 
                 _pipe.Disconnect();
 
                 // An empty message, such as the dummy wake-up connection, decodes to no bytes and
                 // is dropped by ParseMessage; non-Base64 text throws here on the listener thread.
-                Byte[] mess = Convert.FromBase64String(message);
-                ParseMessage(new MemoryStream(mess));
+                Byte[] messageBytes = Convert.FromBase64String(message);
+                ParseMessage(new MemoryStream(messageBytes));
             }
             _pipe.Dispose();
         }

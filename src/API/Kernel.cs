@@ -154,7 +154,7 @@ namespace Support.Api
         private IEnumerable<string> Docs2FilePathImpl<T>(IEnumerable<T> docs,
                                                         Func<T, List<string>, bool> addDocExist,
                                                         Func<T, string> filePathFromDoc,
-                                                        Func<T, Dictionary<string, string>, string> filePathFormProtocolPath,
+                                                        Func<T, Dictionary<string, string>, string> filePathFromProtocolPath,
                                                         out string tmpPath)
         {
             // A new GUID subfolder per call keeps concurrent conversions from sharing unpacked
@@ -205,7 +205,7 @@ namespace Support.Api
                             }
                         }
                         //имя файла из протокола может отличаться по регистру, смотрим по словарю
-                        string xmlPath = filePathFormProtocolPath(doc, fileContent);
+                        string xmlPath = filePathFromProtocolPath(doc, fileContent);
                         if(!string.IsNullOrEmpty(xmlPath))
                         {
                             resData.Add(xmlPath);
@@ -232,7 +232,7 @@ namespace Support.Api
 
             Func<UserDocInfo, string> filePathFromDoc = doc => UserDocHelper.GetFilePath(doc.DocPath);
 
-            Func<UserDocInfo, Dictionary<string, string>, string> filePathFormProtocolPath = (doc, pathDict) =>
+            Func<UserDocInfo, Dictionary<string, string>, string> filePathFromProtocolPath = (doc, pathDict) =>
                 {
                     string fileName;
                     // Match is exact on the lower-cased DocPath.
@@ -243,7 +243,7 @@ namespace Support.Api
                     return null;
                 };
 
-            return Docs2FilePathImpl<UserDocInfo>(docs, addDocExist, filePathFromDoc, filePathFormProtocolPath, out tmpPath);
+            return Docs2FilePathImpl<UserDocInfo>(docs, addDocExist, filePathFromDoc, filePathFromProtocolPath, out tmpPath);
         }
 
         public IEnumerable<string> RequestDocuments2FilePath(IEnumerable<RequestDocument> docs, out string tmpPath)
@@ -257,7 +257,7 @@ namespace Support.Api
             Func<RequestDocument, string> filePathFromDoc = doc => FileSystemRepository.GetInstance().GetInboxFilePath(doc.Events.Requests.RequestNumber, doc.Events.EventName);
 
 
-            Func<RequestDocument, Dictionary<string,string>, string> filePathFormProtocolPath = (doc, pathDict) =>
+            Func<RequestDocument, Dictionary<string,string>, string> filePathFromProtocolPath = (doc, pathDict) =>
             {                
                 // Match is by substring, so the first unpacked name containing the document name
                 // wins; with several such names the dictionary order decides.
@@ -272,7 +272,7 @@ namespace Support.Api
                 return null;
             };
 
-            return Docs2FilePathImpl<RequestDocument>(docs, addDocExist, filePathFromDoc, filePathFormProtocolPath, out tmpPath);
+            return Docs2FilePathImpl<RequestDocument>(docs, addDocExist, filePathFromDoc, filePathFromProtocolPath, out tmpPath);
         }
 
         public void DeleteUserDocs(IEnumerable<UserDocInfo> docs2Delete)
